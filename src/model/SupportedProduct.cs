@@ -6,6 +6,7 @@ namespace DoNotSpy10.model
     public enum SupportedProduct
     {
         Any,
-        Office2013
+        Office2013,
+        OSBuild
     }
 }

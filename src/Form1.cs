@@ -1,0 +1,60 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using DoNotSpy10.@global;
+using DoNotSpy10.model;
+using DoNotSpy10.repository;
+using DoNotSpy10.service;
+
+namespace DoNotSpy10
+{
+	/// <summary>
+	/// Main window: lists the tweaks supported on this machine in a ListView grouped by category,
+	/// or in a TreeView, as GlobalSettings picks.
+	/// </summary>
+	partial class Form1 : Form
+	{
+		public static LicenseManager Licman = new LicenseManager(Path.Combine(Application.StartupPath, "license.lic"));
+
+		private readonly RegistryTweakRepository _registryTweakRepository;
+		private readonly RegistryTweakService _registryTweakService;
+
+		public Form1()
+		{
+			InitializeComponent();
+			_registryTweakRepository = new RegistryTweakRepository(Sys.SysInfo.Info.Os, false, File.ReadAllLines(Path.Combine(Application.StartupPath, "tweaks.txt")), null);
+			_registryTweakService = new RegistryTweakService(_registryTweakRepository, new RestorePointService());
+			listView1.Visible = GlobalSettings.UseListViewInsteadOfTreeView;
+			treeView1.Visible = !GlobalSettings.UseListViewInsteadOfTreeView;
+			FillView();
+		}
+
+		private void FillView()
+		{
+			var supportedTweaks = _registryTweakService.RegistryTweaks.Where(t => t.SupportedOnThisMachine).ToList();
+			if (GlobalSettings.UseListViewInsteadOfTreeView)
+			{
+				foreach (Category category in Enum.GetValues(typeof(Category)))
+				{
+					var group = new ListViewGroup(category.ToString());
+					foreach (var tweak in _registryTweakRepository.GetRegistryTweaksWithCategory(supportedTweaks, category))
+					{
+						listView1.Items.Add(new ListViewItem(tweak.Title, group) { Name = tweak.Id.ToString(), ToolTipText = tweak.Text, Checked = tweak.TweakEnabled });
+					}
+					if (group.Items.Count > 0)
+					{
+						listView1.Groups.Add(group);
+					}
+				}
+			}
+			else
+			{
+				foreach (var tweak in supportedTweaks)
+				{
+					treeView1.Nodes.Add(new TreeNode(tweak.Title) { Name = tweak.Id.ToString(), ToolTipText = tweak.Text, Checked = tweak.TweakEnabled });
+				}
+			}
+		}
+	}
+}
