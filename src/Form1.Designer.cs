@@ -6,11 +6,17 @@ namespace DoNotSpy10
 	{
 		private ListView listView1;
 		private TreeView treeView1;
+		private FlowLayoutPanel panelButtons;
+		private Button buttonApply;
+		private Button buttonRestorePoint;
 
 		private void InitializeComponent()
 		{
 			listView1 = new ListView();
 			treeView1 = new TreeView();
+			panelButtons = new FlowLayoutPanel();
+			buttonApply = new Button();
+			buttonRestorePoint = new Button();
 			SuspendLayout();
 			listView1.CheckBoxes = true;
 			listView1.Dock = DockStyle.Fill;
@@ -21,10 +27,17 @@ namespace DoNotSpy10
 			treeView1.CheckBoxes = true;
 			treeView1.Dock = DockStyle.Fill;
 			treeView1.ShowNodeToolTips = true;
+			panelButtons.Dock = DockStyle.Bottom;
+			panelButtons.AutoSize = true;
+			panelButtons.Controls.AddRange(new Control[] { buttonApply, buttonRestorePoint });
+			buttonApply.AutoSize = true;
+			buttonApply.Click += buttonApply_Click;
+			buttonRestorePoint.AutoSize = true;
+			buttonRestorePoint.Click += buttonRestorePoint_Click;
 			ClientSize = new System.Drawing.Size(600, 420);
 			Controls.Add(listView1);
 			Controls.Add(treeView1);
-			Text = service.LocalizationService.GetTranslation("Form_Title");
+			Controls.Add(panelButtons);
 			ResumeLayout(false);
 		}
 	}

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -19,15 +20,25 @@ namespace DoNotSpy10
 
 		private readonly RegistryTweakRepository _registryTweakRepository;
 		private readonly RegistryTweakService _registryTweakService;
+		private readonly RestorePointService _restorePointService;
 
 		public Form1()
 		{
 			InitializeComponent();
 			_registryTweakRepository = new RegistryTweakRepository(Sys.SysInfo.Info.Os, false, File.ReadAllLines(Path.Combine(Application.StartupPath, "tweaks.txt")), null);
-			_registryTweakService = new RegistryTweakService(_registryTweakRepository, new RestorePointService());
+			_restorePointService = new RestorePointService();
+			_registryTweakService = new RegistryTweakService(_registryTweakRepository, _restorePointService);
 			listView1.Visible = GlobalSettings.UseListViewInsteadOfTreeView;
 			treeView1.Visible = !GlobalSettings.UseListViewInsteadOfTreeView;
 			FillView();
+			SetTexts();
+		}
+
+		private void SetTexts()
+		{
+			Text = LocalizationService.GetTranslation("Form_Title");
+			buttonApply.Text = LocalizationService.GetTranslation("Btn_Apply");
+			buttonRestorePoint.Text = LocalizationService.GetTranslation("Btn_RestorePoint");
 		}
 
 		private void FillView()
@@ -55,6 +66,31 @@ namespace DoNotSpy10
 					treeView1.Nodes.Add(new TreeNode(tweak.Title) { Name = tweak.Id.ToString(), ToolTipText = tweak.Text, Checked = tweak.TweakEnabled });
 				}
 			}
+		}
+
+		/// <summary>
+		/// The view's items; the view that GlobalSettings does not pick stays empty.
+		/// </summary>
+		private List<ListViewItem> ListViewItems()
+		{
+			return listView1.Items.Cast<ListViewItem>().ToList();
+		}
+
+		private List<TreeNode> TreeNodes()
+		{
+			return treeView1.Nodes.Cast<TreeNode>().ToList();
+		}
+
+		private void buttonApply_Click(object sender, EventArgs e)
+		{
+			var items = ListViewItems();
+			var nodes = TreeNodes();
+			_registryTweakService.ApplySettings(false, ref items, ref nodes, new AssemblyInfo());
+		}
+
+		private void buttonRestorePoint_Click(object sender, EventArgs e)
+		{
+			_restorePointService.RestorePoint(true);
 		}
 	}
 }

@@ -43,9 +43,9 @@ namespace DoNotSpy10.service
 								int returnCode = SysRestore.EnableSystemRestore();
 								if (returnCode == 0)
 								{
-									// After enabling restore, the prompt is repeated. The result
-									// stays false here, so the current apply still stops.
-									RestorePoint(false);
+									// After enabling restore, the prompt is repeated, and its
+									// answer decides whether the current apply goes on.
+									result = RestorePoint(false);
 								}
 								break;
 
