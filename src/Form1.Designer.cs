@@ -9,6 +9,8 @@ namespace DoNotSpy10
 		private FlowLayoutPanel panelButtons;
 		private Button buttonApply;
 		private Button buttonRestorePoint;
+		private Button buttonSave;
+		private Button buttonLoad;
 
 		private void InitializeComponent()
 		{
@@ -17,6 +19,8 @@ namespace DoNotSpy10
 			panelButtons = new FlowLayoutPanel();
 			buttonApply = new Button();
 			buttonRestorePoint = new Button();
+			buttonSave = new Button();
+			buttonLoad = new Button();
 			SuspendLayout();
 			listView1.CheckBoxes = true;
 			listView1.Dock = DockStyle.Fill;
@@ -29,15 +33,20 @@ namespace DoNotSpy10
 			treeView1.ShowNodeToolTips = true;
 			panelButtons.Dock = DockStyle.Bottom;
 			panelButtons.AutoSize = true;
-			panelButtons.Controls.AddRange(new Control[] { buttonApply, buttonRestorePoint });
+			panelButtons.Controls.AddRange(new Control[] { buttonApply, buttonRestorePoint, buttonSave, buttonLoad });
 			buttonApply.AutoSize = true;
 			buttonApply.Click += buttonApply_Click;
 			buttonRestorePoint.AutoSize = true;
 			buttonRestorePoint.Click += buttonRestorePoint_Click;
+			buttonSave.AutoSize = true;
+			buttonSave.Click += buttonSave_Click;
+			buttonLoad.AutoSize = true;
+			buttonLoad.Click += buttonLoad_Click;
 			ClientSize = new System.Drawing.Size(600, 420);
 			Controls.Add(listView1);
 			Controls.Add(treeView1);
 			Controls.Add(panelButtons);
+			Shown += Form1_Shown;
 			ResumeLayout(false);
 		}
 	}

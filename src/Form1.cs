@@ -21,6 +21,8 @@ namespace DoNotSpy10
 		private readonly RegistryTweakRepository _registryTweakRepository;
 		private readonly RegistryTweakService _registryTweakService;
 		private readonly RestorePointService _restorePointService;
+		private readonly XmlSettingsService _xmlSettingsService;
+		private bool _showingSettingComparision;
 
 		public Form1()
 		{
@@ -28,6 +30,7 @@ namespace DoNotSpy10
 			_registryTweakRepository = new RegistryTweakRepository(Sys.SysInfo.Info.Os, false, File.ReadAllLines(Path.Combine(Application.StartupPath, "tweaks.txt")), null);
 			_restorePointService = new RestorePointService();
 			_registryTweakService = new RegistryTweakService(_registryTweakRepository, _restorePointService);
+			_xmlSettingsService = new XmlSettingsService(_registryTweakService);
 			listView1.Visible = GlobalSettings.UseListViewInsteadOfTreeView;
 			treeView1.Visible = !GlobalSettings.UseListViewInsteadOfTreeView;
 			FillView();
@@ -39,6 +42,8 @@ namespace DoNotSpy10
 			Text = LocalizationService.GetTranslation("Form_Title");
 			buttonApply.Text = LocalizationService.GetTranslation("Btn_Apply");
 			buttonRestorePoint.Text = LocalizationService.GetTranslation("Btn_RestorePoint");
+			buttonSave.Text = LocalizationService.GetTranslation("Btn_Save");
+			buttonLoad.Text = LocalizationService.GetTranslation("Btn_Load");
 		}
 
 		private void FillView()
@@ -81,6 +86,22 @@ namespace DoNotSpy10
 			return treeView1.Nodes.Cast<TreeNode>().ToList();
 		}
 
+		/// <summary>
+		/// Loads the settings file into the view and applies it without asking; the process then
+		/// exits.
+		/// </summary>
+		public void ApplySettingsSilently(string xmlPath, bool doLog)
+		{
+			var items = ListViewItems();
+			var nodes = TreeNodes();
+			_xmlSettingsService.LoadAndApplySettingsFromXml(doLog, true, xmlPath, ref items, ref nodes, new AssemblyInfo());
+		}
+
+		private void Form1_Shown(object sender, EventArgs e)
+		{
+			_xmlSettingsService.UseXmlToShowChangedSettings(false, ref listView1, ref treeView1, ref _showingSettingComparision);
+		}
+
 		private void buttonApply_Click(object sender, EventArgs e)
 		{
 			var items = ListViewItems();
@@ -91,6 +112,30 @@ namespace DoNotSpy10
 		private void buttonRestorePoint_Click(object sender, EventArgs e)
 		{
 			_restorePointService.RestorePoint(true);
+		}
+
+		private void buttonSave_Click(object sender, EventArgs e)
+		{
+			using (var dialog = new SaveFileDialog { Filter = "XML (*.xml)|*.xml" })
+			{
+				if (dialog.ShowDialog(this) == DialogResult.OK)
+				{
+					_xmlSettingsService.SaveCurrentSettings(dialog.FileName, new AssemblyInfo());
+				}
+			}
+		}
+
+		private void buttonLoad_Click(object sender, EventArgs e)
+		{
+			using (var dialog = new OpenFileDialog { Filter = "XML (*.xml)|*.xml" })
+			{
+				if (dialog.ShowDialog(this) == DialogResult.OK)
+				{
+					var items = ListViewItems();
+					var nodes = TreeNodes();
+					_xmlSettingsService.LoadAndApplySettingsFromXml(false, false, dialog.FileName, ref items, ref nodes, new AssemblyInfo());
+				}
+			}
 		}
 	}
 }

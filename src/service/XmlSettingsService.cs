@@ -265,11 +265,10 @@ namespace DoNotSpy10.service
                                                             logfile.WriteLine(currentSetting
                                                                 ? LocalizationService.GetTranslation("Log_Status_WasEnabled")
                                                                 : LocalizationService.GetTranslation("Log_Status_WasDisabled"));
-                                                            // The disabled branch reuses the "WasDisabled" text
-                                                            // rather than an "Is" form.
+                                                            // The second line tells the state that the file sets.
                                                             logfile.WriteLine(enabled == "1"
                                                                 ? LocalizationService.GetTranslation("Log_Status_IsEnabled")
-                                                                : LocalizationService.GetTranslation("Log_Status_WasDisabled"));
+                                                                : LocalizationService.GetTranslation("Log_Status_IsDisabled"));
 
                                                             // Any value other than "1" unchecks the item, so a
                                                             // malformed Enabled disables the tweak.
@@ -298,7 +297,7 @@ namespace DoNotSpy10.service
                                                                 : LocalizationService.GetTranslation("Log_Status_WasDisabled"));
                                                             logfile.WriteLine(enabled == "1"
                                                                 ? LocalizationService.GetTranslation("Log_Status_IsEnabled")
-                                                                : LocalizationService.GetTranslation("Log_Status_WasDisabled"));
+                                                                : LocalizationService.GetTranslation("Log_Status_IsDisabled"));
 
                                                             originalTreeNodes[treeItem].Checked = (enabled == @"1");
                                                         }
