@@ -11,6 +11,7 @@ namespace DoNotSpy10
 		private Button buttonRestorePoint;
 		private Button buttonSave;
 		private Button buttonLoad;
+		private ComboBox comboLanguage;
 
 		private void InitializeComponent()
 		{
@@ -21,6 +22,7 @@ namespace DoNotSpy10
 			buttonRestorePoint = new Button();
 			buttonSave = new Button();
 			buttonLoad = new Button();
+			comboLanguage = new ComboBox();
 			SuspendLayout();
 			listView1.CheckBoxes = true;
 			listView1.Dock = DockStyle.Fill;
@@ -33,7 +35,7 @@ namespace DoNotSpy10
 			treeView1.ShowNodeToolTips = true;
 			panelButtons.Dock = DockStyle.Bottom;
 			panelButtons.AutoSize = true;
-			panelButtons.Controls.AddRange(new Control[] { buttonApply, buttonRestorePoint, buttonSave, buttonLoad });
+			panelButtons.Controls.AddRange(new Control[] { buttonApply, buttonRestorePoint, buttonSave, buttonLoad, comboLanguage });
 			buttonApply.AutoSize = true;
 			buttonApply.Click += buttonApply_Click;
 			buttonRestorePoint.AutoSize = true;
@@ -42,6 +44,8 @@ namespace DoNotSpy10
 			buttonSave.Click += buttonSave_Click;
 			buttonLoad.AutoSize = true;
 			buttonLoad.Click += buttonLoad_Click;
+			comboLanguage.DropDownStyle = ComboBoxStyle.DropDownList;
+			comboLanguage.Items.AddRange(new object[] { "English", "Deutsch", "Français" });
 			ClientSize = new System.Drawing.Size(600, 420);
 			Controls.Add(listView1);
 			Controls.Add(treeView1);

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using DoNotSpy10.@global;
 using DoNotSpy10.model;
@@ -16,6 +18,11 @@ namespace DoNotSpy10
 	/// </summary>
 	partial class Form1 : Form
 	{
+		/// <summary>
+		/// The cultures behind the language selector's entries, in the same order.
+		/// </summary>
+		private static readonly string[] Languages = { "en", "de", "fr" };
+
 		public static LicenseManager Licman = new LicenseManager(Path.Combine(Application.StartupPath, "license.lic"));
 
 		private readonly RegistryTweakRepository _registryTweakRepository;
@@ -35,6 +42,8 @@ namespace DoNotSpy10
 			treeView1.Visible = !GlobalSettings.UseListViewInsteadOfTreeView;
 			FillView();
 			SetTexts();
+			comboLanguage.SelectedIndex = Math.Max(0, Array.IndexOf(Languages, CultureInfo.CurrentUICulture.TwoLetterISOLanguageName));
+			comboLanguage.SelectedIndexChanged += comboLanguage_SelectedIndexChanged;
 		}
 
 		private void SetTexts()
@@ -112,6 +121,25 @@ namespace DoNotSpy10
 		private void buttonRestorePoint_Click(object sender, EventArgs e)
 		{
 			_restorePointService.RestorePoint(true);
+		}
+
+		private void comboLanguage_SelectedIndexChanged(object sender, EventArgs e)
+		{
+			Thread.CurrentThread.CurrentUICulture = new CultureInfo(Languages[comboLanguage.SelectedIndex]);
+			_registryTweakService.GetRegistryTweaksWithDifferentLanguage();
+			foreach (var item in ListViewItems())
+			{
+				var tweak = _registryTweakService.GetRegistryTweakById(int.Parse(item.Name));
+				item.Text = tweak.Title;
+				item.ToolTipText = tweak.Text;
+			}
+			foreach (var node in TreeNodes())
+			{
+				var tweak = _registryTweakService.GetRegistryTweakById(int.Parse(node.Name));
+				node.Text = tweak.Title;
+				node.ToolTipText = tweak.Text;
+			}
+			SetTexts();
 		}
 
 		private void buttonSave_Click(object sender, EventArgs e)

@@ -1,7 +1,7 @@
-using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Windows.Forms;
+using System.Threading;
 using DoNotSpy10.@global;
 using DoNotSpy10.model;
 using DoNotSpy10.repository;
@@ -102,6 +102,24 @@ namespace DoNotSpy10.Tests
 			Assert.Equal(@"HKEY_CURRENT_USER\Software\X", tweak.RegistrySettings[0].RegistryKey);
 			Assert.Equal("0", tweak.RegistrySettings[0].ValueDataEnabled);
 			Assert.Equal(RegistryValueType.DWord, tweak.RegistrySettings[0].ValueType);
+		}
+
+		[Fact]
+		public void TitlesAndTextsFollowTheCultureWhenTheLanguageChanges()
+		{
+			var service = Service(Row(1, "10240"));
+			var tweak = service.GetRegistryTweakById(1);
+
+			Thread.CurrentThread.CurrentUICulture = new CultureInfo("de");
+			service.GetRegistryTweaksWithDifferentLanguage();
+			Assert.Equal("Werbe-ID deaktivieren", tweak.Title);
+
+			Thread.CurrentThread.CurrentUICulture = new CultureInfo("fr");
+			service.GetRegistryTweaksWithDifferentLanguage();
+			Assert.Equal("Désactiver l'identifiant de publicité", tweak.Title);
+			Assert.StartsWith("Les applications", tweak.Text);
+
+			Thread.CurrentThread.CurrentUICulture = new CultureInfo("en");
 		}
 	}
 }
