@@ -78,6 +78,7 @@ namespace DoNotSpy10.Tests
 			var licenseFile = Path.GetTempFileName();
 			File.WriteAllLines(licenseFile, new[] { "Someone", "c2lnbmF0dXJl" });
 			Form1.Licman = new LicenseManager(licenseFile);
+			File.Delete(licenseFile);
 
 			var service = Service(Row(1, "10240"), Row(2, "10240", 0, 1));
 

@@ -27,6 +27,7 @@ namespace DoNotSpy10.Tests
 		public void Dispose()
 		{
 			Registry.CurrentUser.DeleteSubKeyTree(@"Software\DoNotSpy10Tests", false);
+			File.Delete(_xmlPath);
 			GlobalSettings.UseListViewInsteadOfTreeView = true;
 		}
 
