@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
 using Microsoft.Win32;
 using DoNotSpy10.service;
 using Xunit;
@@ -33,6 +35,11 @@ namespace DoNotSpy10.Tests
 			Assert.Equal(RegistryValueKind.DWord, Registry.CurrentUser.OpenSubKey(@"Software\DoNotSpy10Tests").GetValueKind("Number"));
 			Assert.False(service.TweakIsEnabledAndShouldBeChecked(ref tweak));
 			Assert.False(tweak.TweakEnabled);
+
+			var items = new List<ListViewItem> { new ListViewItem { Name = "x" } };
+			var nodes = new List<TreeNode>();
+			Assert.Throws<FormatException>(() => service.ApplySettings(true, ref items, ref nodes, null));
+			Assert.Throws<FormatException>(() => service.ApplySettings(true, ref items, ref nodes, null));
 		}
 	}
 }

@@ -330,7 +330,7 @@ namespace DoNotSpy10.service
 			try
 			{
 				// Blocks a second apply while one is running. The flag is cleared on every path
-				// that returns normally.
+				// that returns, and when the apply throws.
 				if (!CurrentlyApplying)
 				{
 					CurrentlyApplying = true;
@@ -460,6 +460,7 @@ namespace DoNotSpy10.service
 			}
 			catch (Exception ex)
 			{
+				CurrentlyApplying = false;
 				LogService.LogError(ex);
 				throw;
 			}

@@ -58,10 +58,8 @@ namespace DoNotSpy10.service
                                         var id = reader["ID"];
                                         var enabled = reader["Enabled"];
 
-                                        // Because of the OR, an element with Enabled but no ID
-                                        // still enters here, and int.Parse then throws into the
-                                        // general catch, which ends the whole comparison.
-                                        if (id != null || enabled != null)
+                                        // An element missing either attribute is skipped.
+                                        if (id != null && enabled != null)
                                         {
                                             // +++ Check Setting From XML With Current List-/TreeView Item +++
                                             var setting = int.Parse(id);
@@ -233,10 +231,8 @@ namespace DoNotSpy10.service
                                                 var id = reader["ID"];
                                                 var enabled = reader["Enabled"];
 
-                                                // Here only both attributes missing counts as
-                                                // invalid; one missing ID still reaches int.Parse
-                                                // and throws.
-                                                if (id == null && enabled == null)
+                                                // An element missing either attribute is invalid.
+                                                if (id == null || enabled == null)
                                                 {
                                                     logfile.WriteLine(@"Invalid Settings XML!");
                                                 }
@@ -350,10 +346,8 @@ namespace DoNotSpy10.service
                                             var id = reader["ID"];
                                             var enabled = reader["Enabled"];
 
-                                            // Unlike the logging path, one present attribute is
-                                            // enough to proceed, and a missing ID makes int.Parse
-                                            // throw.
-                                            if (id != null || enabled != null)
+                                            // An element missing either attribute is skipped.
+                                            if (id != null && enabled != null)
                                             {
                                                 setting = int.Parse(id);
                                                 if (GlobalSettings.UseListViewInsteadOfTreeView)
