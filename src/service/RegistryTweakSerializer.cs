@@ -68,11 +68,11 @@ namespace DoNotSpy10.service
 
 				GetOSBuildNumbersFromBuildString(tweakBuild, ref supportedBuildAfter, ref supportedBuildBefore);
 
-				bool onlyApplyWhenPrevious = false;
-				bool needsVersionCheck = false;
+				bool showsGpoWarning = false;
+				bool requiresAdminRights = false;
 
 				List<RegistrySetting> registrySettings = new List<RegistrySetting>();
-				bool firstWin7 = false;
+				bool requiresReboot = false;
 				// Each extra setting adds 6 columns. Example: with 3 settings, trailing fields are
 				// offset by (3-1)*6 = 12, so the recommendation is read from column 25.
 				int settingAmount = splitTweak.Length > GlobalSettings.ColumnsOfSingleSettingTweak ? Int32.Parse(splitTweak[0], CultureInfo.InvariantCulture) : 1;
@@ -80,8 +80,8 @@ namespace DoNotSpy10.service
 				{
 					string keyPath = GetStringFromTweakTextLine(splitTweak, 2, 3 + 6*i);
 					string keyName = GetStringFromTweakTextLine(splitTweak, 3, 4 + 6 * i);
-					object valueEnabled = GetStringFromTweakTextLine(splitTweak, 4, 5 + 6 * i);
-					object valueDisabled = GetStringFromTweakTextLine(splitTweak, 5, 6 + 6 * i);
+					object valueDisabled = GetStringFromTweakTextLine(splitTweak, 4, 5 + 6 * i);
+					object valueEnabled = GetStringFromTweakTextLine(splitTweak, 5, 6 + 6 * i);
 					RegistryValueType type = RegistryValueType.None;
 					int typeInt = -1;
 					// Unparsable or undefined numbers fall back to the defaults set just above.
@@ -99,10 +99,7 @@ namespace DoNotSpy10.service
 						overridingRegistryHive = (OverridingRegistryHive)overridingRegistryHiveInt;
 					}
 
-					// Argument order is disabled value before enabled value, the reverse of the
-					// column order read above.
-					RegistrySetting t = new RegistrySetting(keyPath, keyName, valueDisabled, valueEnabled, type, overridingRegistryHive);
-					registrySettings.Add(t);
+					registrySettings.Add(new RegistrySetting(keyPath, keyName, valueEnabled, valueDisabled, type, overridingRegistryHive));
 				}
 
 
@@ -122,11 +119,11 @@ namespace DoNotSpy10.service
 				}
 				
 				if (GetIntFromTweakTextLine(splitTweak, 13, 14 + (settingAmount - 1) * 6) == 1)
-					onlyApplyWhenPrevious = true;				
+					showsGpoWarning = true;				
 				if (GetIntFromTweakTextLine(splitTweak, 14, 15 + (settingAmount - 1) * 6) == 1)
-					needsVersionCheck = true;
+					requiresAdminRights = true;
 				if (GetIntFromTweakTextLine(splitTweak, 15, 16 + (settingAmount - 1) * 6) == 1)
-					firstWin7 = true;
+					requiresReboot = true;
 
 				int tweakPlatformInt = GetIntFromTweakTextLine(splitTweak, 16, 17 + (settingAmount - 1) * 6);
 				RegistryPlatform tweakPlatform = RegistryPlatform.Any;
@@ -139,12 +136,12 @@ namespace DoNotSpy10.service
 				SupportedSystem[] supportedSystems = new SupportedSystem[supportedSystemsArray.Length];
 				for (int i = 0; i < supportedSystemsArray.Length; i++)
 				{
-					SupportedSystem subSupportedSystems = SupportedSystem.Any;
+					SupportedSystem supportedSystem = SupportedSystem.Any;
 					if (Enum.IsDefined(typeof(SupportedSystem), supportedSystemsArray[i]))
 					{
-						subSupportedSystems = (SupportedSystem)supportedSystemsArray[i];
+						supportedSystem = (SupportedSystem)supportedSystemsArray[i];
 					}
-					supportedSystems[i] = subSupportedSystems;
+					supportedSystems[i] = supportedSystem;
 				}
 
 				int supportedProductInt = GetIntFromTweakTextLine(splitTweak, 18, 19 + (settingAmount - 1) * 6);
@@ -162,8 +159,7 @@ namespace DoNotSpy10.service
 				}
 
 
-				RegistryTweak registryTweak = new RegistryTweak(id, category, supportedSystems, firstWin7, onlyApplyWhenPrevious, recommendation, registrySettings, needsVersionCheck, supportedBuildAfter, supportedBuildBefore, tweakPlatform, supportedProduct, supportedUserLicense);
-				return registryTweak;
+				return new RegistryTweak(id, category, supportedSystems, requiresReboot, showsGpoWarning, recommendation, registrySettings, requiresAdminRights, supportedBuildAfter, supportedBuildBefore, tweakPlatform, supportedProduct, supportedUserLicense);
 			}
 			catch (Exception ex)
 			{
@@ -180,22 +176,22 @@ namespace DoNotSpy10.service
 		{
 			try
 			{
-				string splittedSubInt = GetStringFromTweakTextLine(splitTweak, indexSingleSetting, indexMultiSetting);
-				int[] subInt = new int[1];
-				if (splittedSubInt.Contains(","))
+				string field = GetStringFromTweakTextLine(splitTweak, indexSingleSetting, indexMultiSetting);
+				int[] numbers = new int[1];
+				if (field.Contains(","))
 				{
-					string[] splittedSubs = splittedSubInt.Split(",".ToCharArray());
-					subInt = new int[splittedSubs.Length];
-					for (int i = 0; i < splittedSubs.Length; i++)
+					string[] parts = field.Split(",".ToCharArray());
+					numbers = new int[parts.Length];
+					for (int i = 0; i < parts.Length; i++)
 					{
-						Int32.TryParse(splittedSubs[i], out subInt[i]);
+						Int32.TryParse(parts[i], out numbers[i]);
 					}
 				}
 				else
 				{
-					Int32.TryParse(splittedSubInt, out subInt[0]);
+					Int32.TryParse(field, out numbers[0]);
 				}
-				return subInt;
+				return numbers;
 			}
 			catch (Exception ex)
 			{
@@ -224,12 +220,12 @@ namespace DoNotSpy10.service
 			try
 			{
 				// TryParse sets the value to 0 on failure, so a bad field returns 0, not -1.
-				int spltRecommendationInt = -1;
+				int value = -1;
 				Int32.TryParse(
 					GetStringFromTweakTextLine(splitTweak, indexSingleSetting,
-						indexMultiSetting), out spltRecommendationInt);
+						indexMultiSetting), out value);
 
-				return spltRecommendationInt;
+				return value;
 			}
 			catch (Exception ex)
 			{
