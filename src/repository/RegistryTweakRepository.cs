@@ -37,8 +37,7 @@ namespace DoNotSpy10.repository
         {
             try
             {
-                IEnumerable<RegistryTweak> result = registryTweaks.Where(r => r.Category == category);
-                return result.ToList();
+                return registryTweaks.Where(r => r.Category == category).ToList();
             }
             catch (Exception e)
             {

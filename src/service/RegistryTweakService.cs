@@ -202,10 +202,9 @@ namespace DoNotSpy10.service
 
 				foreach (var settingvalue in settingValueAsBoolArray)
 				{
-					bool expected = true;
 					// A null entry (state not determined) counts as not applied. A tweak with no
 					// settings yields true.
-					if (settingvalue != expected)
+					if (settingvalue != true)
 					{
 						changedSettingIsApplied = false;
 						break;
@@ -243,8 +242,7 @@ namespace DoNotSpy10.service
 				bool allSettingsEnabled = true;
 				foreach (var settingvalue in settingValueAsBoolArray)
 				{
-					var expected = true;
-					if (settingvalue != expected)
+					if (settingvalue != true)
 					{
 						allSettingsEnabled = false;
 						break;

@@ -76,8 +76,7 @@ namespace DoNotSpy10.service
                                                     {
                                                         // Every item Name must parse as an integer, or the
                                                         // scan throws and the comparison stops.
-                                                        int temp = int.Parse(listView.Items[i].Name);
-                                                        if (temp.CompareTo(setting) == 0)
+                                                        if (int.Parse(listView.Items[i].Name) == setting)
                                                         {
                                                             lvItem = i;
                                                             break;
@@ -123,8 +122,7 @@ namespace DoNotSpy10.service
                                                     int treeNode = -1;
                                                     for (int i = 0; i < treeView.Nodes.Count; i++)
                                                     {
-                                                        int temp = int.Parse(treeView.Nodes[i].Name);
-                                                        if (temp.CompareTo(setting) == 0)
+                                                        if (int.Parse(treeView.Nodes[i].Name) == setting)
                                                         {
                                                             treeNode = i;
                                                             break;
@@ -246,8 +244,7 @@ namespace DoNotSpy10.service
                                                         int lvItem = -1;
                                                         for (int i = 0; i < originalLvItems.Count; i++)
                                                         {
-                                                            int temp = int.Parse(originalLvItems[i].Name);
-                                                            if (temp.CompareTo(setting) == 0)
+                                                            if (int.Parse(originalLvItems[i].Name) == setting)
                                                             {
                                                                 lvItem = i;
                                                                 break;
@@ -276,8 +273,7 @@ namespace DoNotSpy10.service
                                                         int treeItem = -1;
                                                         for (int i = 0; i < originalTreeNodes.Count; i++)
                                                         {
-                                                            int temp = int.Parse(originalTreeNodes[i].Name);
-                                                            if (temp.CompareTo(setting) == 0)
+                                                            if (int.Parse(originalTreeNodes[i].Name) == setting)
                                                             {
                                                                 treeItem = i;
                                                                 break;
@@ -355,8 +351,7 @@ namespace DoNotSpy10.service
                                                     int lvItem = -1;
                                                     for (int i = 0; i < originalLvItems.Count; i++)
                                                     {
-                                                        int temp = int.Parse(originalLvItems[i].Name);
-                                                        if (temp.CompareTo(setting) == 0)
+                                                        if (int.Parse(originalLvItems[i].Name) == setting)
                                                         {
                                                             lvItem = i;
                                                             break;
@@ -373,8 +368,7 @@ namespace DoNotSpy10.service
                                                     int treeItem = -1;
                                                     for (int i = 0; i < originalTreeNodes.Count; i++)
                                                     {
-                                                        int temp = int.Parse(originalTreeNodes[i].Name);
-                                                        if (temp.CompareTo(setting) == 0)
+                                                        if (int.Parse(originalTreeNodes[i].Name) == setting)
                                                         {
                                                             treeItem = i;
                                                             break;
