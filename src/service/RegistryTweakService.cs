@@ -323,7 +323,7 @@ namespace DoNotSpy10.service
 		/// Checked UI items are compared with each tweak's current state, and only mismatches are
 		/// written. Items tagged "task" are never written here.
 		/// </summary>
-		public void ApplySettings(bool silent, ref List<ListViewItem> originalLvItems, ref List<TreeNode> originalTreeNodes, AssemblyInfo aI)
+		public void ApplySettings(bool silent, ref List<ListViewItem> originalLvItems, ref List<TreeNode> originalTreeNodes, AssemblyInfo assemblyInfo)
 		{
 			try
 			{
@@ -437,7 +437,7 @@ namespace DoNotSpy10.service
 						//Save the changes if licensed version
 						if (Form1.Licman.LicenseIsPro)
 						{
-							_xmlSettingsService.SaveCurrentSettings(Application.StartupPath + "\\DoNotSpy10-Settings.xml", aI);
+							_xmlSettingsService.SaveCurrentSettings(Application.StartupPath + "\\DoNotSpy10-Settings.xml", assemblyInfo);
 						}
 					}
 

@@ -195,7 +195,7 @@ namespace DoNotSpy10.service
         /// appended to log.txt in the working directory. Errors are logged, shown and rethrown.
         /// </summary>
         public void LoadAndApplySettingsFromXml(bool parameterSilentXmlApplyDoLog, bool saveSettings, string xmlPath,
-            ref List<ListViewItem> originalLvItems, ref List<TreeNode> originalTreeNodes, AssemblyInfo aI)
+            ref List<ListViewItem> originalLvItems, ref List<TreeNode> originalTreeNodes, AssemblyInfo assemblyInfo)
         {
             try
             {
@@ -312,7 +312,7 @@ namespace DoNotSpy10.service
                                 // Applying happens only after the whole file is read, so a parse
                                 // error midway leaves items partly changed but the registry
                                 // untouched.
-                                _registryTweakService.ApplySettings(true, ref originalLvItems, ref originalTreeNodes, aI);
+                                _registryTweakService.ApplySettings(true, ref originalLvItems, ref originalTreeNodes, assemblyInfo);
                             }
                         }
                     }
@@ -391,7 +391,7 @@ namespace DoNotSpy10.service
 
                         if (saveSettings)
                         {
-                            _registryTweakService.ApplySettings(true, ref originalLvItems, ref originalTreeNodes, aI);
+                            _registryTweakService.ApplySettings(true, ref originalLvItems, ref originalTreeNodes, assemblyInfo);
                         }
                     }
                 }
@@ -408,7 +408,7 @@ namespace DoNotSpy10.service
         /// Writes one Setting element per known tweak with its titles in three languages, its ID
         /// and its enabled state. Errors are logged and shown, not rethrown.
         /// </summary>
-        public void SaveCurrentSettings(string path, AssemblyInfo aI)
+        public void SaveCurrentSettings(string path, AssemblyInfo assemblyInfo)
         {
             try
             {
@@ -418,7 +418,7 @@ namespace DoNotSpy10.service
                     writer.WriteStartDocument();
                     writer.WriteStartElement("DoNotSpy10-Settings");
                     // The version attribute is written but never read by the loading methods.
-                    writer.WriteAttributeString("Version", aI.AssemblyVersion);
+                    writer.WriteAttributeString("Version", assemblyInfo.AssemblyVersion);
                     foreach (RegistryTweak rt in _registryTweakService.RegistryTweaks)
                     {
                         try
