@@ -93,35 +93,34 @@ namespace DoNotSpy10.@global
                 int majorVersion = System.Environment.OSVersion.Version.Major;
                 int minorVersion = System.Environment.OSVersion.Version.Minor;
 
-                // Maps major.minor to codes 1 to 6 in the order of SupportedSystem after Any;
-                // anything else gives 0.
+                // Maps major.minor to its SupportedSystem code; anything else gives Any.
                 if (majorVersion == 5 && (minorVersion == 1 || minorVersion == 2))
                 {
-                    Info.Os = 1;
+                    Info.Os = (int)SupportedSystem.WindowsXp;
                 }
                 else if (majorVersion == 6 && (minorVersion == 0))
                 {
-                    Info.Os = 2;
+                    Info.Os = (int)SupportedSystem.WindowsVista;
                 }
                 else if (majorVersion == 6 && (minorVersion == 1))
                 {
-                    Info.Os = 3;
+                    Info.Os = (int)SupportedSystem.Windows7;
                 }
                 else if (majorVersion == 6 && (minorVersion == 2))
                 {
-                    Info.Os = 4;
+                    Info.Os = (int)SupportedSystem.Windows8;
                 }
                 else if (majorVersion == 6 && (minorVersion == 3))
                 {
-                    Info.Os = 5;
+                    Info.Os = (int)SupportedSystem.Windows81;
                 }
                 else if (majorVersion == 10 && (minorVersion == 0))
                 {
-                    Info.Os = 6;
+                    Info.Os = (int)SupportedSystem.Windows10;
                 }
                 else
                 {
-                    Info.Os = 0;
+                    Info.Os = (int)SupportedSystem.Any;
                 }
             }
             catch (Exception e)
